@@ -215,7 +215,7 @@ namespace TechSite.Admin
             {
                 using (registrationEntities entities = new registrationEntities())
                 {
-                    Registration productReg = new Registration();
+                    Models.Registration productReg = new Models.Registration();
                     productReg.Name = regName.Text;
                     productReg.EmailAddress = regEmail.Text;
                     productReg.PhoneNo = regPhone.Text;
@@ -275,7 +275,7 @@ namespace TechSite.Admin
                     //Email to Submitter and Admin
                     try
                     {
-                        using (SmtpClient clnt = new SmtpClient("10.2.18.44"))
+                        using (SmtpClient clnt = new SmtpClient())
                         {
                             MailMessage mail = new MailMessage("noreply@vendor.example", "staff1@vendor.example, staff2@vendor.example", "Product Registration", "");
                             // Every user-entered field is HTML-encoded because the body is sent as
@@ -287,7 +287,7 @@ namespace TechSite.Admin
                             clnt.Send(mail);
                         }                        
 
-                        using (SmtpClient clnt = new SmtpClient("10.2.18.44"))
+                        using (SmtpClient clnt = new SmtpClient())
                         {
                             MailMessage mail = new MailMessage("noreply@vendor.example", productReg.EmailAddress, "Brightfield Gear Product Registration", "");
                             mail.Body = "Thank you for registering your " + HttpUtility.HtmlEncode(prod.ProductName) + " marker.  If you have any questions please call us at 800-555-0100.<br /><br />Thank you<br />Brightfield Gear";

@@ -157,7 +157,7 @@ namespace TechSite.Registration
                     
                     try
                     {
-                        using (SmtpClient internalClient = new SmtpClient("10.2.18.44"))
+                        using (SmtpClient internalClient = new SmtpClient())
                         {
                             MailMessage mailObj = new MailMessage("noreply@brand.example", "warranty@brand.example", "Product Registration", "");
 
@@ -170,7 +170,7 @@ namespace TechSite.Registration
                             internalClient.Send(mailObj);
                         }
 
-                        using (SmtpClient customerClient = new SmtpClient("10.2.18.44"))
+                        using (SmtpClient customerClient = new SmtpClient())
                         {
                             MailMessage mailObj2 = new MailMessage("noreply@brand.example", productReg.EmailAddress, "Example Brand Product Registration", "");
 
