@@ -2,12 +2,13 @@
 // which NuGet does not serve here: the members TechSite calls, over the AspNet* tables.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data.Entity;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Principal;
+using System.Text;
 using System.Threading.Tasks;
-using System.Web.Security;
 using Microsoft.AspNet.Identity.EntityFramework;
 
 namespace Microsoft.AspNet.Identity
@@ -140,24 +141,19 @@ namespace Microsoft.AspNet.Identity
             return user;
         }
 
-        // A token is a forms-authentication ticket (encrypted and signed with the site's machine
-        // key) naming the user, its purpose and the user's security stamp; it lasts one day.
+        // A token is the hex HMAC-SHA256, keyed with the site's IdentityTokenKey setting, of its
+        // purpose, the user's id and the user's security stamp.
         private static string MakeToken(string purpose, TUser user)
         {
-            return FormsAuthentication.Encrypt(new FormsAuthenticationTicket(1, user.Id, DateTime.Now, DateTime.Now.AddDays(1), false, purpose + "|" + user.SecurityStamp));
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["IdentityTokenKey"])))
+            {
+                return BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(purpose + "|" + user.Id + "|" + user.SecurityStamp))).Replace("-", "");
+            }
         }
 
         private static bool IsValidToken(string purpose, TUser user, string token)
         {
-            try
-            {
-                FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(token);
-                return ticket != null && !ticket.Expired && ticket.Name == user.Id && ticket.UserData == purpose + "|" + user.SecurityStamp;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
+            return string.Equals(MakeToken(purpose, user), token, StringComparison.OrdinalIgnoreCase);
         }
     }
 

@@ -29,6 +29,7 @@ namespace TechSite.Tests
         private readonly string run;
         private readonly Process server;
         public string Url { get; private set; }
+        public string Folder { get { return Path.Combine(run, "site"); } }
 
         public Site()
         {
