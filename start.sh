@@ -33,6 +33,8 @@ http {
         listen 127.0.0.1:$PORT;
         location / {
             include /etc/nginx/fastcgi_params;
+            # Keeps the port in Mono's folder redirect (/Tech -> http://HOST/Tech/).
+            fastcgi_param HTTP_HOST \$host:\$server_port;
             fastcgi_param SCRIPT_FILENAME $SITE\$fastcgi_script_name;
             fastcgi_param PATH_INFO "";
             fastcgi_pass unix:$RUN/fastcgi.sock;
