@@ -12,6 +12,8 @@ namespace TechSite
             // The site root shows the public registration page, and every page also answers at
             // its extensionless URL (a folder's Default page at the folder's own URL too).
             RouteTable.Routes.MapPageRoute("Root", "", "~/Registration/Default.aspx");
+            // A submit at the root redirects (relative URL) to /RegistrationComplete.aspx.
+            RouteTable.Routes.MapPageRoute("RootComplete", "RegistrationComplete.aspx", "~/Registration/RegistrationComplete.aspx");
             string root = HttpRuntime.AppDomainAppPath;
             foreach (string file in Directory.GetFiles(root, "*.aspx", SearchOption.AllDirectories))
             {

@@ -132,10 +132,8 @@ namespace TechSite.Admin
                     if (currentSelectedProduct > 0)
                     {
                         ddlProduct.SelectedIndex = currentSelectedProduct;
-                        // Looks up by dropdown position plus one, but the table is keyed by
-                        // product Id, so the two agree only when those values match; this shows
-                        // TrueRegEx, not MaskRegEx.
-                        SerialFormatLabel.Text = "Format: " + HttpUtility.HtmlEncode(regExpression[currentSelectedProduct + 1]);
+                        // Looks up by the selected product's Id; this shows TrueRegEx, not MaskRegEx.
+                        SerialFormatLabel.Text = "Format: " + HttpUtility.HtmlEncode(regExpression[Convert.ToInt32(ddlProduct.SelectedValue)]);
                     }
                 }
             }

@@ -85,7 +85,7 @@ namespace TechSite.Registration
                     if (selectionOrder > 0)
                     {
                         ddlProduct.SelectedIndex = selectionOrder;
-                        SerialFormatLabel.Text = "Format: " + regExpression[selectionOrder + 1];
+                        SerialFormatLabel.Text = "Format: " + regExpression[Convert.ToInt32(ddlProduct.SelectedValue)];
                     }
 
                     
@@ -301,7 +301,7 @@ namespace TechSite.Registration
                 int productId = Convert.ToInt32(ddlProduct.SelectedValue);
                 if (regExpression[productId] != null && regExpression[productId] != "")
                 {
-                    string regMask = regExpression[ddlProduct.SelectedIndex + 1];
+                    string regMask = regExpression[productId];
                     for (int i = 0; i < regMask.Length;i++ )
                     {
                         if (regMask[i] == 'X')
