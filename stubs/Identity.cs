@@ -125,6 +125,23 @@ namespace Microsoft.AspNet.Identity
             return IdentityResult.Success;
         }
 
+        /// <summary>
+        /// Checks the token and the password (at least 6 characters), then stores the new hash with
+        /// a new security stamp, which ends the tokens issued before.
+        /// </summary>
+        public IdentityResult ResetPassword(string userId, string token, string newPassword)
+        {
+            TUser user = Existing(userId);
+            if (!IsValidToken("ResetPassword", user, token))
+                return IdentityResult.Failed("Invalid token.");
+            if (newPassword == null || newPassword.Length < 6)
+                return IdentityResult.Failed("Passwords must be at least 6 characters.");
+            user.PasswordHash = PasswordHasher.HashPassword(newPassword);
+            user.SecurityStamp = Guid.NewGuid().ToString();
+            Store.Update(user);
+            return IdentityResult.Success;
+        }
+
         public void SendEmail(string userId, string subject, string body)
         {
             if (EmailService != null)

@@ -15,7 +15,8 @@ namespace TechSite.Tests
         {
             this.site = site;
             brand = Id("INSERT INTO Brands (BrandName) VALUES ('B" + u + "')");
-            p1 = Id("INSERT INTO Products (BrandId, ProductName, MaskRegEx, TrueRegEx, ExpirationDays) VALUES (" + brand + ", 'P1" + u + "', 'XX-####', 'XX-####', 365)");
+            // An Id of 500 or more, as a site with many products has.
+            p1 = Id("INSERT INTO Products (Id, BrandId, ProductName, MaskRegEx, TrueRegEx, ExpirationDays) SELECT max(Id) + 500, " + brand + ", 'P1" + u + "', 'XX-####', 'XX-####', 365 FROM Products");
             p2 = Id("INSERT INTO Products (BrandId, ProductName) VALUES (" + brand + ", 'P2" + u + "')");
         }
 
@@ -39,7 +40,9 @@ namespace TechSite.Tests
         [Fact]
         public void AddsARegistrationAndLandsOnItsDetails()
         {
+            string failed = "SELECT COUNT(*) FROM Logging WHERE Message LIKE 'Submission Failed%'", failures = site.Sql(failed);
             var b = Add(p1);
+            Assert.Equal(failures, site.Sql(failed));
             string id = site.Sql("SELECT Id FROM Registration WHERE Name = 'N" + u + "'");
             Assert.Equal("/Admin/RegistrationDetails.aspx?id=" + id, b.Url.PathAndQuery);
             Assert.Contains("P1" + u, b.Html);
@@ -65,7 +68,7 @@ namespace TechSite.Tests
         [Fact]
         public void SearchesRegistrationsByBrandProductSerialAndName()
         {
-            string a = Reg(p1, "RA" + u, "datetime('now', '+1 year')"), z = Reg(p2, "RZ" + u, "NULL");
+            string a = Reg(p1, "RA" + u, "datetime('now', '+1 year')"), z = Reg(p2, "RZ" + u, "'2016-03-09 04:00:00Z'");
             var b = site.SignIn();
             Action<bool, bool> shown = (ra, rz) => { Assert.Equal(ra, b.Html.Contains("RA" + u)); Assert.Equal(rz, b.Html.Contains("RZ" + u)); };
             Func<string, string> row = name => Regex.Match(b.Html, "<tr>((?!</tr>)[\\s\\S])*>" + name + "<[\\s\\S]*?</tr>").Value;
@@ -89,7 +92,7 @@ namespace TechSite.Tests
         public void DetailsShowStatusTakeANoteAndAFileAndGiveTheFileBack(string page)
         {
             var b = site.SignIn();
-            b.Get("Admin/" + page + "?id=" + Reg(p2, "RD" + u, "NULL"));
+            b.Get("Admin/" + page + "?id=" + Reg(p2, "RD" + u, "'2016-03-09 04:00:00Z'"));
             Assert.Contains("RD" + u, b.Html);
             Assert.Contains(">Expired<", b.Html);
             b.Post("txtNote=Note " + u, "btnSubmit=Add note");
@@ -104,12 +107,24 @@ namespace TechSite.Tests
             Assert.Equal(u + ".pdf", b.Response.Content.Headers.ContentDisposition.FileName.Trim('"'));
         }
 
+        [Fact]
+        public void OldDetailsSayWhenANoteIsNotSaved()
+        {
+            string id = Reg(p2, "RF" + u, "NULL");
+            site.Sql("CREATE TRIGGER Refuse" + u + " BEFORE INSERT ON RegistrationNotes WHEN NEW.RegistrationID = " + id + " BEGIN SELECT RAISE(ABORT, 'refused'); END");
+            var b = site.SignIn();
+            b.Get("Admin/RegistrationDetailsOld?id=" + id);
+            b.Post("txtNote=Lost " + u, "btnSubmit=Add note");
+            Assert.Contains("An error occurred while updating the entries.", b.Html);
+        }
+
         [Theory, InlineData("RegistrationDetails"), InlineData("RegistrationDetailsOld")]
-        public void DetailsKeepNoOneLetterNoteAndAskForAFile(string page)
+        public void DetailsShowNoExpiryAsValidKeepNoOneLetterNoteAndAskForAFile(string page)
         {
             string id = Reg(p2, "RE" + u, "NULL");
             var b = site.SignIn();
             b.Get("Admin/" + page + "?id=" + id);
+            Assert.Contains(">Valid<", b.Html);
             b.Post("txtNote=X", "btnSubmit=Add note");
             b.Post("txtNote=No file " + u, "btnSubmitFile=Upload");
             Assert.Contains("You must select a file to upload.", b.Html);

@@ -18,13 +18,14 @@ namespace TechSite.Tests
 
         private string Email => tag + "@example.com";
 
-        // Two brands, products of different masks; the form at url with the second brand's XX## product chosen.
+        // Two brands, products of different masks; the form at url with the second brand's XX## product (Id 500 or more) chosen.
         private Browser Form(string url)
         {
             string insert = "INSERT INTO Products (BrandId, ProductName, SortOrder, MaskRegEx, TrueRegEx, ExpirationDays) VALUES ";
             brand = site.Sql("INSERT INTO Brands (BrandName) VALUES ('" + tag + " A'); " + insert + "(last_insert_rowid(), '" + tag + " One', 1, 'AA-0000', 'XX####', 365);"
                 + "INSERT INTO Brands (BrandName) VALUES ('" + tag + " B'); SELECT last_insert_rowid()");
-            product = site.Sql(insert + "(" + brand + ", '" + tag + " Pro', 2, '0000', '####', 30), (" + brand + ", '" + tag + " <Max>', 1, 'AA00', 'XX##', 730); SELECT last_insert_rowid()");
+            product = site.Sql(insert + "(" + brand + ", '" + tag + " Pro', 2, '0000', '####', 30);"
+                + insert.Replace("(BrandId", "(Id, BrandId") + "((SELECT max(Id) + 500 FROM Products), " + brand + ", '" + tag + " <Max>', 1, 'AA00', 'XX##', 730); SELECT last_insert_rowid()");
             var browser = new Browser(site.Url);
             browser.Get(url);
             browser.Post("__EVENTTARGET=ctl00$MainContent$ddlBrand", "ddlBrand=" + brand);

@@ -49,7 +49,7 @@ namespace TechSite.Tests
         [Fact]
         public void TechSearchesByBrandProductAndSerial()
         {
-            Registration(product1, "A", "'2099-01-01 00:00:00'");
+            Registration(product1, "A", "NULL");
             Registration(product2, "B", "'2000-01-01 00:00:00'");
             var browser = SignInAsTech();
             browser.Post("__EVENTTARGET=ctl00$MainContent$ddlBrand", "ddlBrand=" + brand);
@@ -67,7 +67,7 @@ namespace TechSite.Tests
         [Fact]
         public void TechOpensARegistrationThroughItsLinkAndAddsANote()
         {
-            string id = Registration(product1, "C", "'2099-01-01 00:00:00'");
+            string id = Registration(product1, "C", "NULL");
             var browser = SignInAsTech();
             browser.Post("txtSerialNo=SC" + tag, "btnSearch=Search");
             browser.Get(Link(browser, id));
@@ -82,7 +82,7 @@ namespace TechSite.Tests
         [Fact]
         public void TamperedLinksShortNotesAndOtherRolesAreTurnedAway()
         {
-            string id = Registration(product1, "D", "NULL"), other = Registration(product2, "E", "NULL");
+            string id = Registration(product1, "D", "'2000-01-01 00:00:00'"), other = Registration(product2, "E", "NULL");
             var browser = SignInAsTech();
             browser.Post("txtSerialNo=SD" + tag, "btnSearch=Search");
             string link = Link(browser, id);

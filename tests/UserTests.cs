@@ -72,16 +72,18 @@ namespace TechSite.Tests
             Assert.Contains("Passwords changed successfully.", admin.Html);
             Assert.NotEqual("/Account/Login", site.SignIn(name, "Fresh#Pass7").Url.AbsolutePath);
             Assert.Equal("/Account/Login", site.SignIn(name, Site.AdminPassword).Url.AbsolutePath);
+            Assert.NotEqual("s", site.Sql("SELECT SecurityStamp FROM AspNetUsers WHERE Id = '" + id + "'"));
         }
 
         [Fact]
-        public void DifferentOrBlankPasswordsAreRefused()
+        public void DifferentBlankOrShortPasswordsAreRefused()
         {
             string id = NewUser(out string name), hash = Hash(id);
             var admin = site.SignIn();
             admin.Get("Admin/UserEdit?id=" + id);
             Assert.Contains("Passwords do not match.", admin.Post("NewPass=Fresh#Pass7", "ConfirmPass=Fresh#Pass8", "ChangePw=Change password"));
             Assert.Contains("Passwords do not match.", admin.Post("NewPass=", "ConfirmPass=", "ChangePw=Change password"));
+            Assert.Contains("Passwords must be at least 6 characters.", admin.Post("NewPass=Ab#1", "ConfirmPass=Ab#1", "ChangePw=Change password"));
             Assert.Equal(hash, Hash(id));
         }
     }

@@ -14,9 +14,8 @@ namespace TechSite.Admin
     public partial class AddRegistration : System.Web.UI.Page
     {
         /// <summary>
-        /// Indexed by product Id, not by list position, so any enabled product with an Id of 500 or
-        /// more makes Page_Load throw and skip the script. Only filled for enabled products on each
-        /// request.
+        /// Indexed by product Id, not by list position; Page_Load makes it longer for an enabled
+        /// product with an Id of 500 or more. Only filled for enabled products on each request.
         /// </summary>
         string[] regExpression = new string[500]; //Check Valid Regular Expression for a specific product
         /// <summary>
@@ -39,6 +38,7 @@ namespace TechSite.Admin
             {
                 var brands = dbEntity.Brands
                     .Where(b => b.Enabled == true)
+                    .OrderBy(b => b.SortOrder)
                     .Select(b => new { b.Id, b.BrandName, b.SortOrder });
 
 
@@ -75,6 +75,10 @@ namespace TechSite.Admin
                     foreach (Models.Products item in entities.Products.Where(p => p.Enabled == true).OrderBy(item => item.SortOrder))
                     {
                         numberOfOptions++;
+                        if (item.Id >= regExpression.Length)
+                        {
+                            Array.Resize(ref regExpression, item.Id + 1);
+                        }
                         // Stores TrueRegEx, while the placeholder and label use MaskRegEx;
                         // checkErrors reads this stored value as an X/# mask.
                         regExpression[item.Id] = item.TrueRegEx; //Save regular expression to check against later
@@ -153,6 +157,11 @@ namespace TechSite.Admin
             }
 
             
+        }
+
+        protected void Page_Unload(object sender, EventArgs e)
+        {
+            dbEntity.Dispose();
         }
 
         protected void ddlBrand_SelectedIndexChanged(object sender, EventArgs e)
@@ -274,8 +283,8 @@ namespace TechSite.Admin
                     try
                     {
                         using (SmtpClient clnt = new SmtpClient())
+                        using (MailMessage mail = new MailMessage("noreply@vendor.example", "staff1@vendor.example, staff2@vendor.example", "Product Registration", ""))
                         {
-                            MailMessage mail = new MailMessage("noreply@vendor.example", "staff1@vendor.example, staff2@vendor.example", "Product Registration", "");
                             // Every user-entered field is HTML-encoded because the body is sent as
                             // HTML. The two dates are not encoded and are shown as stored in UTC.
                             mail.Body = "Name: " + HttpUtility.HtmlEncode(productReg.Name) + "<br />Address: " + HttpUtility.HtmlEncode(productReg.Address) + "<br />Phone No.: " + HttpUtility.HtmlEncode(productReg.PhoneNo) + 
@@ -286,8 +295,8 @@ namespace TechSite.Admin
                         }                        
 
                         using (SmtpClient clnt = new SmtpClient())
+                        using (MailMessage mail = new MailMessage("noreply@vendor.example", productReg.EmailAddress, "Brightfield Gear Product Registration", ""))
                         {
-                            MailMessage mail = new MailMessage("noreply@vendor.example", productReg.EmailAddress, "Brightfield Gear Product Registration", "");
                             mail.Body = "Thank you for registering your " + HttpUtility.HtmlEncode(prod.ProductName) + " marker.  If you have any questions please call us at 800-555-0100.<br /><br />Thank you<br />Brightfield Gear";
                             mail.IsBodyHtml = true;
                             clnt.Send(mail);
@@ -299,9 +308,8 @@ namespace TechSite.Admin
                         Logging err = new Logging();
                         err.Caller = "Registration/Email";
                         err.Date = DateTime.Now;
-                        // Records only InnerException, which can be null, so the log row may not
-                        // say why the send failed.
-                        err.Message = "Email Failed " + productReg.EmailAddress + " "+ ex.InnerException;
+                        // Records InnerException, or the exception itself when it has none.
+                        err.Message = "Email Failed " + productReg.EmailAddress + " "+ (ex.InnerException ?? ex);
                         entities.Logging.Add(err);
                         entities.SaveChanges();
                     }
@@ -317,8 +325,10 @@ namespace TechSite.Admin
                     entities.Logging.Add(log);
                     entities.SaveChanges();
 
-                    //Redirect to Registration Details
-                    Response.Redirect("RegistrationDetails.aspx?id=" + productReg.Id.ToString());
+                    //Redirect to Registration Details; without ending the thread, so the catch below
+                    //does not take the redirect for a failure.
+                    Response.Redirect("RegistrationDetails.aspx?id=" + productReg.Id.ToString(), false);
+                    Context.ApplicationInstance.CompleteRequest();
 
                 }
 
@@ -434,9 +444,9 @@ namespace TechSite.Admin
                             }
                         }
 
-                        // The pattern has no anchors, so a serial passes when any part of it
-                        // matches; extra characters before or after are accepted.
-                        var regex = new Regex(regExp);
+                        // Anchored, so the whole serial must match; extra characters before or
+                        // after are refused.
+                        var regex = new Regex("^" + regExp + "$");
 
                         if (!regex.IsMatch(regSerial.Text))
                         {

@@ -47,27 +47,29 @@ namespace TechSite.Admin
                 return;
             }
             string cur_user = User.Identity.GetUserName();
-            // A note needs at least two characters. The catch below swallows every failure, so a
-            // note that was not saved gives no message.
+            // A note needs at least two characters. A note that was not saved shows why.
             if (txtNote.Text != (null) && txtNote.Text.Length > 1)
             {
                 try
                 {
-                    var me = new TechSite.Models.registrationEntities();
-                    var item = new TechSite.Models.RegistrationNotes();
+                    using (var me = new TechSite.Models.registrationEntities())
+                    {
+                        var item = new TechSite.Models.RegistrationNotes();
 
-                    item.CreatedDateTime = System.DateTime.Now;
-                    item.RegistrationID = arg;
-                    item.UserId = cur_user;
-                    item.Note = txtNote.Text;
+                        item.CreatedDateTime = System.DateTime.Now;
+                        item.RegistrationID = arg;
+                        item.UserId = cur_user;
+                        item.Note = txtNote.Text;
 
-                    me.RegistrationNotes.Add(item);
-                    me.SaveChanges();
+                        me.RegistrationNotes.Add(item);
+                        me.SaveChanges();
+                    }
                     GridView1.DataBind();
                     txtNote.Text = null;
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    ResultText.Controls.Add(new Literal { Text = HttpUtility.HtmlEncode(ex.Message) });
                 }
             }
 
@@ -183,11 +185,8 @@ namespace TechSite.Admin
         protected String WarrantyStatus(object sDate)
         {
             DateTime expDate;
-            // If the text does not parse, for example when there is no expiry date, expDate stays
-            // MinValue and shows as Expired. A null sDate throws.
-            DateTime.TryParse(sDate.ToString(), out expDate);
-
-            if (expDate.Date < DateTime.Today)
+            // No expiry date (null or text that does not parse) shows as Valid.
+            if (DateTime.TryParse(Convert.ToString(sDate), out expDate) && expDate.Date < DateTime.Today)
             {
                 return "<span style=\"Color:Red\">Expired</span>";
             }

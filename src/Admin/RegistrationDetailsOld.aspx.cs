@@ -59,22 +59,25 @@ namespace TechSite.Admin
                     if (txtNote.Text != null && txtNote.Text.Length > 1)
                     {
                      
-                        var _db = new TechSite.Models.registrationEntities();
-                        RegistrationNotes rn = new RegistrationNotes();
-                        rn.CreatedDateTime = DateTime.Now;
-                        rn.RegistrationID = regId;
-                        rn.UserId = user;
-                        rn.Note = txtNote.Text;
-                        _db.RegistrationNotes.Add(rn);
-                        _db.SaveChanges();
+                        using (var _db = new TechSite.Models.registrationEntities())
+                        {
+                            RegistrationNotes rn = new RegistrationNotes();
+                            rn.CreatedDateTime = DateTime.Now;
+                            rn.RegistrationID = regId;
+                            rn.UserId = user;
+                            rn.Note = txtNote.Text;
+                            _db.RegistrationNotes.Add(rn);
+                            _db.SaveChanges();
+                        }
 
                         // Rebinding the notes grid after saving shows the new row in the same
                         // response.
                         GridView1.DataBind();
                         txtNote.Text = null;
                     }
-                } catch (Exception)
+                } catch (Exception ex)
                 {
+                    ResultText.Controls.Add(new Literal { Text = HttpUtility.HtmlEncode(ex.Message) });
                 }
 
         }
@@ -204,10 +207,8 @@ namespace TechSite.Admin
         protected string WarrantyStatus(object sDate)
         {
             DateTime warranty;
-            // If parsing fails, warranty stays at DateTime.MinValue and the status reads Expired.
-            DateTime.TryParse(sDate.ToString(), out warranty);
-            
-            var status = warranty.Date < DateTime.Today ?
+            // No expiry date (null or text that does not parse) reads Valid.
+            var status = DateTime.TryParse(Convert.ToString(sDate), out warranty) && warranty.Date < DateTime.Today ?
                 "<span style=\"Color:Red\">Expired</span>" :
                 "<span style=\"Color:Green\">Valid</span>" ;
 

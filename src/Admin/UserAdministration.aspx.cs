@@ -20,16 +20,19 @@ namespace TechSite.Admin
         {
             var userId = id.ToString();
             // A new manager and context are created for every row that binds, each with its own
-            // database work.
-            var manager = new Microsoft.AspNet.Identity.UserManager<ApplicationUser>(new UserStore<ApplicationUser>(new ApplicationDbContext()));
-            ApplicationUser user = manager.FindById(userId);
+            // database work, and released when the caption is known.
+            using (var context = new ApplicationDbContext())
+            using (var manager = new Microsoft.AspNet.Identity.UserManager<ApplicationUser>(new UserStore<ApplicationUser>(context)))
+            {
+                ApplicationUser user = manager.FindById(userId);
 
-            //returning result for dataField
-            if (entityType == "Admin")
-                return manager.IsInRole(userId, "Admin") ? "Remove Admin" : "Add Admin";
+                //returning result for dataField
+                if (entityType == "Admin")
+                    return manager.IsInRole(userId, "Admin") ? "Remove Admin" : "Add Admin";
 
-            if (entityType == "Tech")
-                return manager.IsInRole(userId, "Tech") ? "Remove Tech" : "Add Tech";
+                if (entityType == "Tech")
+                    return manager.IsInRole(userId, "Tech") ? "Remove Tech" : "Add Tech";
+            }
 
             return "Button";
         }
@@ -39,15 +42,18 @@ namespace TechSite.Admin
             // The user id comes from a hidden field named "Id" inside the row that holds the
             // clicked button.
             string userId = (((sender as Button).NamingContainer as GridViewRow).FindControl("Id") as HiddenField).Value;
-            var manager = new Microsoft.AspNet.Identity.UserManager<ApplicationUser>(new UserStore<ApplicationUser>(new ApplicationDbContext()));
-            ApplicationUser user = manager.FindById(userId);
+            using (var context = new ApplicationDbContext())
+            using (var manager = new Microsoft.AspNet.Identity.UserManager<ApplicationUser>(new UserStore<ApplicationUser>(context)))
+            {
+                ApplicationUser user = manager.FindById(userId);
 
-            // Each click toggles the role, so two quick clicks bring the user back to the starting
-            // state.
-            if (manager.IsInRole(userId, "Admin"))
-                manager.RemoveFromRole(userId, "Admin");
-            else
-                manager.AddToRole(userId, "Admin");
+                // Each click toggles the role, so two quick clicks bring the user back to the starting
+                // state.
+                if (manager.IsInRole(userId, "Admin"))
+                    manager.RemoveFromRole(userId, "Admin");
+                else
+                    manager.AddToRole(userId, "Admin");
+            }
 
 
             // Rebinding refreshes the captions that GetCaption computes.
@@ -58,13 +64,16 @@ namespace TechSite.Admin
         protected void btnTechClick(object sender, EventArgs e)
         {
             string userId = (((sender as Button).NamingContainer as GridViewRow).FindControl("Id") as HiddenField).Value;
-            var manager = new Microsoft.AspNet.Identity.UserManager<ApplicationUser>(new UserStore<ApplicationUser>(new ApplicationDbContext()));
-            ApplicationUser user = manager.FindById(userId);
+            using (var context = new ApplicationDbContext())
+            using (var manager = new Microsoft.AspNet.Identity.UserManager<ApplicationUser>(new UserStore<ApplicationUser>(context)))
+            {
+                ApplicationUser user = manager.FindById(userId);
 
-            if (manager.IsInRole(userId, "Tech"))
-                manager.RemoveFromRole(userId, "Tech");
-            else
-                manager.AddToRole(userId, "Tech");
+                if (manager.IsInRole(userId, "Tech"))
+                    manager.RemoveFromRole(userId, "Tech");
+                else
+                    manager.AddToRole(userId, "Tech");
+            }
 
             GridView1.DataBind();
 

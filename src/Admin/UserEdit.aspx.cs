@@ -17,45 +17,48 @@ namespace TechSite.Admin
 
         protected void ChangePw_Click(object sender, EventArgs e)
         {
-            ApplicationDbContext context = new ApplicationDbContext();
-            ApplicationUserManager _userManager =
+            using (ApplicationDbContext context = new ApplicationDbContext())
+            using (ApplicationUserManager _userManager =
                                         new ApplicationUserManager(
-                                            new ApplicationUserStore(context));
-           
-            string guid = Request.QueryString.Get("id");
-
-            // Single throws when no user matches, so the null check below is not reached in that
-            // case.
-            ApplicationUser user = context.Users.Single(u => u.Id == guid);
-
-            if (user == null)
+                                            new ApplicationUserStore(context)))
             {
-                DisplayMessage.Text = "Invalid User";
+                string guid = Request.QueryString.Get("id");
+
+                ApplicationUser user = context.Users.SingleOrDefault(u => u.Id == guid);
+
+                if (user == null)
+                {
+                    DisplayMessage.Text = "Invalid User";
+                    DisplayMessage.Visible = true;
+                    DisplayMessage.ForeColor = System.Drawing.Color.Red;
+                    return;
+                }
+
+                // Blank or whitespace passwords are rejected here with the same mismatch message.
+                if ((NewPass.Text != ConfirmPass.Text) ||
+                    (string.IsNullOrWhiteSpace(NewPass.Text)))
+
+                {
+                    DisplayMessage.Text = "Passwords do not match.";
+                    DisplayMessage.Visible = true;
+                    DisplayMessage.ForeColor = System.Drawing.Color.Red;
+                    return;
+                }
+
+                // Through the manager, so its password validator runs and the security stamp changes.
+                IdentityResult result = _userManager.ResetPassword(user.Id, _userManager.GeneratePasswordResetToken(user.Id), NewPass.Text);
+                if (!result.Succeeded)
+                {
+                    DisplayMessage.Text = string.Join(" ", result.Errors);
+                    DisplayMessage.Visible = true;
+                    DisplayMessage.ForeColor = System.Drawing.Color.Red;
+                    return;
+                }
+
+                DisplayMessage.Text = "Passwords changed successfully.";
                 DisplayMessage.Visible = true;
-                DisplayMessage.ForeColor = System.Drawing.Color.Red;
-                return;
+                DisplayMessage.ForeColor = System.Drawing.Color.Green;
             }
-
-            // Blank or whitespace passwords are rejected here with the same mismatch message.
-            if ((NewPass.Text != ConfirmPass.Text) ||
-                (string.IsNullOrWhiteSpace(NewPass.Text)))
-
-            {
-                DisplayMessage.Text = "Passwords do not match.";
-                DisplayMessage.Visible = true;
-                DisplayMessage.ForeColor = System.Drawing.Color.Red;
-                return;
-            }
-
-            // The hash is written directly, so the manager's password validators do not run and
-            // the security stamp stays unchanged.
-            user.PasswordHash = _userManager.PasswordHasher.HashPassword(NewPass.Text);
-            context.SaveChanges();
-
-            DisplayMessage.Text = "Passwords changed successfully.";
-            DisplayMessage.Visible = true;
-            DisplayMessage.ForeColor = System.Drawing.Color.Green;
-                        
         }
     }
 }

@@ -15,7 +15,7 @@ CREATE TABLE Logging (Id INTEGER PRIMARY KEY AUTOINCREMENT, Caller TEXT, Message
 CREATE VIEW vw_RegistrationsList AS
 SELECT r.Id, r.Name, r.EmailAddress, r.PhoneNo, r.Address, r.City, r.State, r.PostCode, r.Country, r.SerialNo,
   r.DatePurchased, r.DateSubmitted, r.ExpirationDate, r.ProductId, p.ProductName, p.BrandId, b.BrandName,
-  CASE WHEN date(r.ExpirationDate) >= date('now') THEN 'Valid' ELSE 'Expired' END AS Status
+  CASE WHEN r.ExpirationDate IS NULL OR date(r.ExpirationDate) >= date('now') THEN 'Valid' ELSE 'Expired' END AS Status
 FROM Registration r JOIN Products p ON p.Id = r.ProductId JOIN Brands b ON b.Id = p.BrandId;
 
 CREATE TABLE AspNetUsers (Id TEXT PRIMARY KEY, UserName TEXT NOT NULL UNIQUE, Email TEXT, EmailConfirmed INTEGER NOT NULL DEFAULT 0,

@@ -48,6 +48,8 @@ namespace TechSite.Registration
 
 
                         numberOfOptions = numberOfOptions + 1;
+                        if (item.Id >= regExpression.Length)
+                            Array.Resize(ref regExpression, item.Id + 1);
                         regExpression[item.Id] = item.TrueRegEx;
 
                         if (numberOfOptions == 2)

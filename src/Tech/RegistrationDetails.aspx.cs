@@ -64,8 +64,7 @@ namespace TechSite.Tech
         protected string WarrantyStatus(object sDate)
         {
             DateTime date;
-            DateTime.TryParse(sDate.ToString(), out date);
-            if(date.Date < DateTime.Today)
+            if(DateTime.TryParse(Convert.ToString(sDate), out date) && date.Date < DateTime.Today)
                 return "<span style=\"Color:Red\">Expired</span>";
             else
                 return "<span style=\"Color:Green\">Valid</span>";
