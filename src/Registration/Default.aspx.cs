@@ -20,7 +20,7 @@ namespace TechSite.Registration
             if (!IsPostBack)
             {
                 
-                var brands = dbEntity.Brands.Where(b => b.Enabled == true).Select(b => new { b.Id, b.BrandName, b.SortOrder });
+                var brands = dbEntity.Brands.Where(b => b.Enabled == true).OrderBy(b => b.SortOrder).Select(b => new { b.Id, b.BrandName, b.SortOrder });
                 ddlBrand.DataSource = brands.ToList();
                 ddlBrand.DataValueField = "Id";
                 ddlBrand.DataTextField = "BrandName";
@@ -160,8 +160,8 @@ namespace TechSite.Registration
                     try
                     {
                         using (SmtpClient internalClient = new SmtpClient())
+                        using (MailMessage mailObj = new MailMessage("noreply@brand.example", "warranty@brand.example", "Product Registration", ""))
                         {
-                            MailMessage mailObj = new MailMessage("noreply@brand.example", "warranty@brand.example", "Product Registration", "");
 
                             mailObj.Body += "Name: " + HttpUtility.HtmlEncode(productReg.Name) + "<br />Address: " + HttpUtility.HtmlEncode(productReg.Address) + "<br />Phone No.: " +
                                 HttpUtility.HtmlEncode(productReg.PhoneNo) + "<br />Post Code: " + HttpUtility.HtmlEncode(productReg.PostCode) + "<br />Email Address: " + HttpUtility.HtmlEncode(productReg.EmailAddress) +
@@ -173,8 +173,8 @@ namespace TechSite.Registration
                         }
 
                         using (SmtpClient customerClient = new SmtpClient())
+                        using (MailMessage mailObj2 = new MailMessage("noreply@brand.example", productReg.EmailAddress, "Example Brand Product Registration", ""))
                         {
-                            MailMessage mailObj2 = new MailMessage("noreply@brand.example", productReg.EmailAddress, "Example Brand Product Registration", "");
 
                             mailObj2.Body += "Thank you for registering your " + HttpUtility.HtmlEncode(getProduct.ProductName) + " marker.  If you have any questions please call us at 800-555-0100." +
                                 "<br /><br />Thank you<br />Example Brand";
@@ -189,7 +189,7 @@ namespace TechSite.Registration
                         Logging loggingEntry = new Logging();
                         loggingEntry.Caller = "Registration/Email";
                         loggingEntry.Date = DateTime.Now;
-                        loggingEntry.Message = "Email Failed " + productReg.EmailAddress + " " + sendMailEx.InnerException;
+                        loggingEntry.Message = "Email Failed " + productReg.EmailAddress + " " + (sendMailEx.InnerException ?? sendMailEx);
                         dataModel.Logging.Add(loggingEntry);
                         dataModel.SaveChanges();
                     }
@@ -313,7 +313,7 @@ namespace TechSite.Registration
                             regexMask += "[0-9]";
                     }
 
-                    System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex(regexMask);
+                    System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("^" + regexMask + "$");
                     if (!regex.IsMatch(SerialNo.Text))
                     {
                         ResultText.Controls.Add(new System.Web.UI.WebControls.Literal { Text = "Serial Number does not match the product format." });
@@ -343,6 +343,11 @@ namespace TechSite.Registration
             }
             
             return false;
+        }
+
+        protected void Page_Unload(object sender, EventArgs e)
+        {
+            dbEntity.Dispose();
         }
 
         protected void ProductIDSelection_SelectedIndexChanged(object sender, EventArgs e)
