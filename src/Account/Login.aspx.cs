@@ -41,10 +41,9 @@ namespace TechSite.Account
                         Response.Redirect("/Account/Lockout");
                         break;
                     case SignInStatus.RequiresVerification:
-                        // ReturnUrl is inserted without encoding; its own query characters would
-                        // split into separate parameters.
+                        // ReturnUrl is encoded, so its own query characters stay in the one parameter.
                         Response.Redirect(string.Format("/Account/TwoFactorAuthenticationSignIn?ReturnUrl={0}&RememberMe={1}", 
-                                                        Request.QueryString["ReturnUrl"],
+                                                        HttpUtility.UrlEncode(Request.QueryString["ReturnUrl"]),
                                                         RememberMe.Checked),
                                           true);
                         break;
