@@ -42,19 +42,25 @@ namespace TechSite.Tech
             {
                 productRegistrationID = Convert.ToInt32(ID);
             }
+            else
+            {
+                return;
+            }
 
             var userName = User.Identity.GetUserName();
 
             if(txtNote.Text != null && txtNote.Text.Length > 5)
             {
-                var dbEntity = new registrationEntities();
-                RegistrationNotes productRegistrationNotes = new RegistrationNotes();
-                productRegistrationNotes.CreatedDateTime = DateTime.Now;
-                productRegistrationNotes.RegistrationID = productRegistrationID;
-                productRegistrationNotes.UserId = userName;
-                productRegistrationNotes.Note = txtNote.Text;
-                dbEntity.RegistrationNotes.Add(productRegistrationNotes);
-                dbEntity.SaveChanges();
+                using (var dbEntity = new registrationEntities())
+                {
+                    RegistrationNotes productRegistrationNotes = new RegistrationNotes();
+                    productRegistrationNotes.CreatedDateTime = DateTime.Now;
+                    productRegistrationNotes.RegistrationID = productRegistrationID;
+                    productRegistrationNotes.UserId = userName;
+                    productRegistrationNotes.Note = txtNote.Text;
+                    dbEntity.RegistrationNotes.Add(productRegistrationNotes);
+                    dbEntity.SaveChanges();
+                }
                 GridView1.DataBind();
                 txtNote.Text = null;
             }
