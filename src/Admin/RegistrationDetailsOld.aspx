@@ -4,7 +4,7 @@
     <h2>Registration details</h2>
     <asp:FormView runat="server" ID="FormView1" DataSourceID="RegistrationDataSource">
         <ItemTemplate>
-            <p>Registration <%# Eval("Id") %>: <%# WarrantyStatus(Eval("ExpirationDate") ?? "") %></p>
+            <p>Registration <%# Eval("Id") %>: <%# WarrantyStatus(Eval("ExpirationDate")) %></p>
             <p>Name: <%# HttpUtility.HtmlEncode(Eval("Name")) %><br />
                 Address: <%# HttpUtility.HtmlEncode(Eval("Address")) %>, <%# HttpUtility.HtmlEncode(Eval("City")) %>, <%# HttpUtility.HtmlEncode(Eval("State")) %> <%# HttpUtility.HtmlEncode(Eval("PostCode")) %>, <%# HttpUtility.HtmlEncode(Eval("Country")) %><br />
                 Email: <%# HttpUtility.HtmlEncode(Eval("EmailAddress")) %><br />

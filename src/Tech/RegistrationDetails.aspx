@@ -4,7 +4,7 @@
     <h2>Registration</h2>
     <asp:FormView runat="server" ID="FormView1" DataSourceID="RegistrationSource">
         <ItemTemplate>
-            <p>Registration <%# Eval("Id") %>: <%# WarrantyStatus(Eval("ExpirationDate", "{0}")) %></p>
+            <p>Registration <%# Eval("Id") %>: <%# WarrantyStatus(Eval("ExpirationDate")) %></p>
             <p>Brand: <%# HttpUtility.HtmlEncode(Eval("BrandName")) %><br />
                 Product: <%# HttpUtility.HtmlEncode(Eval("ProductName")) %><br />
                 Serial No: <%# HttpUtility.HtmlEncode(Eval("SerialNo")) %><br />
