@@ -173,7 +173,7 @@ namespace TechSite.Admin
                     // Convert.ToInt16 turns the blank entry into a FormatException and any Id
                     // above 32767 into an OverflowException; both land in the catch, which clears
                     // and disables the product list.
-                    int brandID = Convert.ToInt16(ddlBrand.SelectedValue.ToString());
+                    int brandID = Convert.ToInt16(ddlBrand.SelectedValue);
                     var dbProductList = dbEntity.Products.Where(s => s.BrandId.Equals(brandID) && s.Enabled == true).Select(s => new { s.Id, s.ProductName, s.SortOrder });
                     {
                         
@@ -244,7 +244,7 @@ namespace TechSite.Admin
 
                     // The entered date is taken as Eastern time and stored as UTC; for example
                     // 03/10/2015 00:00 Eastern is stored as 03/10/2015 05:00 UTC.
-                    productReg.DatePurchased = TimeZoneInfo.ConvertTimeToUtc(Convert.ToDateTime(DateTime.Parse(DateOfPurchase.Text)), TimeZoneInfo.FindSystemTimeZoneById(timeZoneKey));
+                    productReg.DatePurchased = TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(DateOfPurchase.Text), TimeZoneInfo.FindSystemTimeZoneById(timeZoneKey));
                     productReg.DateSubmitted = DateTime.Now;
                     productReg.CreatedBy = regEmail.Text;
                     // The product is read through the page's own context, not through the context

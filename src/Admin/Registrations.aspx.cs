@@ -41,14 +41,14 @@ namespace TechSite.Admin
 
         protected void ddlBrand_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (ddlBrand.SelectedValue.ToString() != null && ddlBrand.SelectedItem.Text != "%")
+            if (ddlBrand.SelectedValue != null && ddlBrand.SelectedItem.Text != "%")
             {
 
                 try
                 {
                     // Convert.ToInt16 throws for ids above 32767 or for "%", and the catch below
                     // then leaves the product list disabled.
-                    int brandID = Convert.ToInt16(ddlBrand.SelectedValue.ToString());
+                    int brandID = Convert.ToInt16(ddlBrand.SelectedValue);
 
                     var query = from s in dbEntity.Products
                                 where s.BrandId.Equals(brandID)

@@ -48,7 +48,7 @@ namespace TechSite
         public static string GetResetPasswordRedirectUrl(string code, HttpRequest request)
         {
             var absoluteUri = "/Account/ResetPassword?" + CodeKey + "=" + HttpUtility.UrlEncode(code);
-            return new Uri(request.Url, absoluteUri).AbsoluteUri.ToString();
+            return new Uri(request.Url, absoluteUri).AbsoluteUri;
         }
 
         private static bool IsLocalUrl(string url)

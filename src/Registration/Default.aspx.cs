@@ -131,7 +131,7 @@ namespace TechSite.Registration
                     productReg.City = City.Text;
                     productReg.ProductId = Convert.ToInt32(ddlProduct.SelectedValue);
                     productReg.SerialNo = SerialNo.Text;
-                    productReg.DatePurchased = TimeZoneInfo.ConvertTimeToUtc(Convert.ToDateTime(DateTime.Parse(DateOfPurchase.Text)), TimeZoneInfo.FindSystemTimeZoneById(EasternZone));
+                    productReg.DatePurchased = TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(DateOfPurchase.Text), TimeZoneInfo.FindSystemTimeZoneById(EasternZone));
                     productReg.DateSubmitted = DateTime.Now;
                     productReg.CreatedBy = EmailAddress.Text;
                     var getProduct = dbEntity.Products.FirstOrDefault(a => a.Id == productReg.ProductId);
@@ -362,11 +362,11 @@ namespace TechSite.Registration
             {
                 try
                 {
-                    int brandID = Convert.ToInt16(ddlBrand.SelectedValue.ToString());
+                    int brandID = Convert.ToInt16(ddlBrand.SelectedValue);
 
                     var query = dbEntity.Products.Where(s => s.BrandId.Equals(brandID) && s.Enabled == true).Select(s => new { s.Id, s.ProductName, s.SortOrder }).OrderBy(item => item.SortOrder).ToList();
 
-                    ddlProduct.DataSource = query.ToList();
+                    ddlProduct.DataSource = query;
                     ddlProduct.Enabled = true;
                     ddlProduct.DataValueField = "Id";
                     ddlProduct.DataTextField = "ProductName";

@@ -32,11 +32,11 @@ namespace TechSite.Tech
 
         protected void ddlBrand_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if(ddlBrand.SelectedValue.ToString() != null)
+            if(ddlBrand.SelectedValue != null)
             {
                 try
                 {
-                    int brandID = Convert.ToInt16(ddlBrand.SelectedValue.ToString());
+                    int brandID = Convert.ToInt16(ddlBrand.SelectedValue);
 
                     var query = dbEntity.Products.Where(s => s.BrandId.Equals(brandID)).Select(s => new { s.Id, s.ProductName, s.SortOrder});
 
@@ -68,7 +68,7 @@ namespace TechSite.Tech
 
         protected string GetLink(object id)
         {
-            return string.Format(CL_URLTempering.CreateTamperProofQryStringURL("RegistrationDetails?id=" + id.ToString()));
+            return CL_URLTempering.CreateTamperProofQryStringURL("RegistrationDetails?id=" + id.ToString());
         }
         protected void GridView1_RowDataBound(Object sender, GridViewRowEventArgs e)
         {
