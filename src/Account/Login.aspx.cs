@@ -14,8 +14,6 @@ namespace TechSite.Account
         protected void Page_Load(object sender, EventArgs e)
         {
             ForgotPasswordHyperLink.NavigateUrl = "Forgot";
-            // returnUrl is computed but never used.
-            var returnUrl = HttpUtility.UrlEncode(Request.QueryString["ReturnUrl"]);
         }
 
         protected void LogIn(object sender, EventArgs e)

@@ -24,7 +24,6 @@ namespace TechSite.Admin
         public IQueryable<TechSite.Models.Registration> GetRegistration([QueryString("id")]int? id)
         {
             var _db = new TechSite.Models.registrationEntities();
-            IQueryable<TechSite.Models.Registration> query = _db.Registration;
             if (id.HasValue && id > 0)
             {
                 return _db.Registration.Where(x => x.Id == id);
@@ -208,11 +207,9 @@ namespace TechSite.Admin
         {
             DateTime warranty;
             // No expiry date (null or text that does not parse) reads Valid.
-            var status = DateTime.TryParse(Convert.ToString(sDate), out warranty) && warranty.Date < DateTime.Today ?
+            return DateTime.TryParse(Convert.ToString(sDate), out warranty) && warranty.Date < DateTime.Today ?
                 "<span style=\"Color:Red\">Expired</span>" :
                 "<span style=\"Color:Green\">Valid</span>" ;
-
-            return status;
         }
     }
 }

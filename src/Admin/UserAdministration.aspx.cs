@@ -24,8 +24,6 @@ namespace TechSite.Admin
             using (var context = new ApplicationDbContext())
             using (var manager = new Microsoft.AspNet.Identity.UserManager<ApplicationUser>(new UserStore<ApplicationUser>(context)))
             {
-                ApplicationUser user = manager.FindById(userId);
-
                 //returning result for dataField
                 if (entityType == "Admin")
                     return manager.IsInRole(userId, "Admin") ? "Remove Admin" : "Add Admin";
@@ -45,8 +43,6 @@ namespace TechSite.Admin
             using (var context = new ApplicationDbContext())
             using (var manager = new Microsoft.AspNet.Identity.UserManager<ApplicationUser>(new UserStore<ApplicationUser>(context)))
             {
-                ApplicationUser user = manager.FindById(userId);
-
                 // Each click toggles the role, so two quick clicks bring the user back to the starting
                 // state.
                 if (manager.IsInRole(userId, "Admin"))
@@ -67,8 +63,6 @@ namespace TechSite.Admin
             using (var context = new ApplicationDbContext())
             using (var manager = new Microsoft.AspNet.Identity.UserManager<ApplicationUser>(new UserStore<ApplicationUser>(context)))
             {
-                ApplicationUser user = manager.FindById(userId);
-
                 if (manager.IsInRole(userId, "Tech"))
                     manager.RemoveFromRole(userId, "Tech");
                 else
