@@ -14,16 +14,14 @@ namespace TechSite.Tests
         public AdminRegistrationTests(Site site)
         {
             this.site = site;
-            brand = Id("INSERT INTO Brands (BrandName) VALUES ('B" + u + "')");
+            brand = site.Insert("INSERT INTO Brands (BrandName) VALUES ('B" + u + "')");
             // An Id of 500 or more, as a site with many products has.
-            p1 = Id("INSERT INTO Products (Id, BrandId, ProductName, MaskRegEx, TrueRegEx, ExpirationDays) SELECT max(Id) + 500, " + brand + ", 'P1" + u + "', 'XX-####', 'XX-####', 365 FROM Products");
-            p2 = Id("INSERT INTO Products (BrandId, ProductName) VALUES (" + brand + ", 'P2" + u + "')");
+            p1 = site.Insert("INSERT INTO Products (Id, BrandId, ProductName, MaskRegEx, TrueRegEx, ExpirationDays) SELECT max(Id) + 500, " + brand + ", 'P1" + u + "', 'XX-####', 'XX-####', 365 FROM Products");
+            p2 = site.Insert("INSERT INTO Products (BrandId, ProductName) VALUES (" + brand + ", 'P2" + u + "')");
         }
 
-        private string Id(string insert) => site.Sql(insert + "; SELECT last_insert_rowid();");
-
         private string Reg(string product, string name, string expiry) =>
-            Id("INSERT INTO Registration (ProductId, Name, SerialNo, DatePurchased, DateSubmitted, ExpirationDate) VALUES (" + product +
+            site.Insert("INSERT INTO Registration (ProductId, Name, SerialNo, DatePurchased, DateSubmitted, ExpirationDate) VALUES (" + product +
                ", '" + name + "', 'S" + name + "', '2015-03-10 04:00:00Z', '2015-03-10 04:00:00Z', " + expiry + ")");
 
         private Browser Add(string product, params string[] change)

@@ -21,7 +21,7 @@ namespace TechSite.Tests
 
         private string NewBrand()
         {
-            return site.Sql("INSERT INTO Brands (BrandName, SortOrder, Enabled) VALUES ('" + Unique("B") + "', 1, 1); SELECT last_insert_rowid();");
+            return site.Insert("INSERT INTO Brands (BrandName, SortOrder, Enabled) VALUES ('" + Unique("B") + "', 1, 1)");
         }
 
         private string AddBrand(Browser browser, string name, string sort)

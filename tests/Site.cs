@@ -71,6 +71,19 @@ namespace TechSite.Tests
             return Shell("sqlite3", "'" + run + "/site/App_Data/TechSite.db' \"" + sql.Replace("\"", "\\\"") + "\"");
         }
 
+        /// <summary>Runs an INSERT on the site's database and gives the new row's Id.</summary>
+        public string Insert(string sql)
+        {
+            return Sql(sql + "; SELECT last_insert_rowid();");
+        }
+
+        /// <summary>Adds a confirmed user, named by the e-mail, who signs in with the admin's password.</summary>
+        public void AddUser(string id, string email)
+        {
+            Sql("INSERT INTO AspNetUsers (Id, UserName, Email, EmailConfirmed, PasswordHash, SecurityStamp) SELECT '" + id + "', '" + email
+                + "', '" + email + "', 1, PasswordHash, 's' FROM AspNetUsers WHERE UserName = '" + Admin + "'");
+        }
+
         /// <summary>The messages the SMTP stand-in received, oldest first, as raw text.</summary>
         public List<string> Mails()
         {

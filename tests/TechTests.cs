@@ -15,27 +15,21 @@ namespace TechSite.Tests
         public TechTests(Site site)
         {
             this.site = site;
-            brand = Add("INSERT INTO Brands (BrandName) VALUES ('B" + tag + "')");
-            product1 = Add("INSERT INTO Products (BrandId, ProductName) VALUES (" + brand + ", 'P1" + tag + "')");
-            product2 = Add("INSERT INTO Products (BrandId, ProductName) VALUES (" + brand + ", 'P2" + tag + "')");
-        }
-
-        private string Add(string sql)
-        {
-            return site.Sql(sql + "; SELECT last_insert_rowid();");
+            brand = site.Insert("INSERT INTO Brands (BrandName) VALUES ('B" + tag + "')");
+            product1 = site.Insert("INSERT INTO Products (BrandId, ProductName) VALUES (" + brand + ", 'P1" + tag + "')");
+            product2 = site.Insert("INSERT INTO Products (BrandId, ProductName) VALUES (" + brand + ", 'P2" + tag + "')");
         }
 
         private string Registration(string product, string serial, string expiry)
         {
-            return Add("INSERT INTO Registration (ProductId, Name, SerialNo, DatePurchased, DateSubmitted, ExpirationDate) VALUES ("
+            return site.Insert("INSERT INTO Registration (ProductId, Name, SerialNo, DatePurchased, DateSubmitted, ExpirationDate) VALUES ("
                 + product + ", 'N" + tag + "', 'S" + serial + tag + "', '2024-01-01 00:00:00', '2024-01-01 00:00:00', " + expiry + ")");
         }
 
         private Browser SignInAsTech()
         {
-            site.Sql("INSERT INTO AspNetUsers (Id, UserName, Email, EmailConfirmed, PasswordHash, SecurityStamp) SELECT '" + tag + "', '" + tag
-                + "@tech.example', '" + tag + "@tech.example', 1, PasswordHash, 's' FROM AspNetUsers WHERE UserName = '" + Site.Admin
-                + "'; INSERT INTO AspNetUserRoles (UserId, RoleId) VALUES ('" + tag + "', '2');");
+            site.AddUser(tag, tag + "@tech.example");
+            site.Sql("INSERT INTO AspNetUserRoles (UserId, RoleId) VALUES ('" + tag + "', '2');");
             var browser = site.SignIn(tag + "@tech.example", Site.AdminPassword);
             browser.Get("/Tech/");
             return browser;

@@ -19,8 +19,7 @@ namespace TechSite.Tests
         {
             string id = Guid.NewGuid().ToString("N");
             name = "u" + id.Substring(0, 12) + "@users.example";
-            site.Sql("INSERT INTO AspNetUsers (Id, UserName, Email, EmailConfirmed, PasswordHash, SecurityStamp) SELECT '" + id + "', '" + name
-                + "', '" + name + "', 1, PasswordHash, 's' FROM AspNetUsers WHERE UserName = '" + Site.Admin + "'");
+            site.AddUser(id, name);
             return id;
         }
 
